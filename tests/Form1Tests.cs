@@ -7,9 +7,56 @@ using Xunit;
 
 namespace PrefsPatch.Tests
 {
-    // One class, so xunit runs these tests one after another.
-    public class Form1Tests
+    // One class, so xunit runs these tests one after another. Each starts in a new empty working
+    // directory, where the program's Windows paths are plain names under Mono.
+    public class Form1Tests : IDisposable
     {
+        private const string PrefsA = "\\Netscape/Users/a/prefs.js";
+        private const string PrefsB = "\\Netscape/Users/a/old/prefs.js";
+        private const string Cfg = "\\Netscape/netscape.cfg";
+        private const string StagedPrefs = "c:\\temp\\netscapefix\\newprefs.js";
+        private const string StagedCfg = "c:\\temp\\netscapefix\\netscape.cfg";
+        private const string Staged = "user_pref(\"mail.server_type\", 0);";
+
+        private readonly string home = Environment.CurrentDirectory;
+        private readonly string work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public Form1Tests()
+        {
+            Directory.CreateDirectory(work);
+            Environment.CurrentDirectory = work;
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = home;
+            Directory.Delete(work, true);
+        }
+
+        private static void Write(string name, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(name)));
+            File.WriteAllText(name, text);
+        }
+
+        // Two prefs.js, one a folder below the other, one netscape.cfg and the staged inputs.
+        private static void LayOutInstall()
+        {
+            Write(PrefsA, "user_pref(\"network.hosts.pop_server\", \"copland.campus.example\");\n");
+            Write(PrefsB, "user_pref(\"network.hosts.smtp_server\", \"strauss.campus.example\");\n");
+            Write(Cfg, "old");
+            Write(StagedPrefs, Staged);
+            Write(StagedCfg, "staged");
+        }
+
+        private static Form1 ClickConfigure()
+        {
+            var form = new Form1();
+            form.Show();
+            form.btnConfig.PerformClick();
+            return form;
+        }
+
         [Fact]
         public void StartShowsTheLoadMessageUnderTheFormsTitleAndIcon()
         {
@@ -42,6 +89,90 @@ namespace PrefsPatch.Tests
                 {
                     program.Kill();
                 }
+            }
+        }
+
+        [Fact]
+        public void StepOneAppendsTheStagedPrefsToEveryPrefsJsDepthFirstAndListsEach()
+        {
+            LayOutInstall();
+            using (var form = ClickConfigure())
+            {
+                Assert.EndsWith(Staged + Environment.NewLine, File.ReadAllText(PrefsA));
+                Assert.EndsWith(Staged + Environment.NewLine, File.ReadAllText(PrefsB));
+                Assert.StartsWith("Modifying prefs.js file to Campus email requirements...\r\n" + PrefsA + "\r\n" + PrefsB + "\r\nReplacing", form.txtStatus.Text);
+            }
+        }
+
+        [Fact]
+        public void StepTwoRewritesCoplandAndStraussToMailAndSavesEachFile()
+        {
+            LayOutInstall();
+            using (var form = ClickConfigure())
+            {
+                Assert.StartsWith("user_pref(\"network.hosts.pop_server\", \"mail.campus.example\");", File.ReadAllText(PrefsA));
+                Assert.StartsWith("user_pref(\"network.hosts.smtp_server\", \"mail.campus.example\");", File.ReadAllText(PrefsB));
+                Assert.Contains(PrefsA + "\r\nFile Saved!\r\n", form.txtStatus.Text);
+                Assert.Contains(PrefsB + "\r\nFile Saved!\r\n", form.txtStatus.Text);
+            }
+        }
+
+        [Fact]
+        public void StepThreeReplacesEachNetscapeCfgThenDeletesTheStagedOne()
+        {
+            LayOutInstall();
+            using (var form = ClickConfigure())
+            {
+                Assert.Equal("staged", File.ReadAllText(Cfg));
+                Assert.False(File.Exists(StagedCfg));
+                Assert.EndsWith(Cfg + "\r\nUpdate complete!  You can exit this application now.\r\n", form.txtStatus.Text);
+                Assert.False(form.btnConfig.Enabled);
+                Assert.True(form.btnExit.Enabled);
+            }
+        }
+
+        [Fact]
+        public void NoInstallOrNoStagedPrefsReportsStepOneAndTheNextStepsStillRun()
+        {
+            using (var form = ClickConfigure())
+            {
+                Assert.Contains("No prefs.js files found, moving on to next step...\r\n", form.txtStatus.Text);
+                Assert.Contains("No instances of copland found, moving on to next step...\r\n", form.txtStatus.Text);
+                Assert.EndsWith("Configuration not required.  You can exit now.\r\n", form.txtStatus.Text);
+            }
+
+            LayOutInstall();
+            File.Delete(StagedPrefs);
+            using (var form = ClickConfigure())
+            {
+                Assert.Contains("No prefs.js files found, moving on to next step...\r\n", form.txtStatus.Text);
+                Assert.Contains(PrefsA + "\r\nFile Saved!\r\n", form.txtStatus.Text);
+                Assert.EndsWith("Update complete!  You can exit this application now.\r\n", form.txtStatus.Text);
+            }
+        }
+
+        [Fact]
+        public void NoNetscapeCfgFoundSaysConfigurationWasNotRequired()
+        {
+            LayOutInstall();
+            File.Delete(Cfg);
+            using (var form = ClickConfigure())
+            {
+                Assert.EndsWith("Configuration not required.  You can exit now.\r\n", form.txtStatus.Text);
+                Assert.False(form.btnConfig.Enabled);
+                Assert.True(form.btnExit.Enabled);
+            }
+        }
+
+        [Fact]
+        public void TheFileHelpersReportAFailedReadOrWrite()
+        {
+            using (var form = new Form1())
+            {
+                string errInfo = "";
+                Assert.Null(form.GetFileContents("missing.js", ref errInfo));
+                Assert.NotEqual("", errInfo);
+                Assert.False(form.SaveTextToFile("text", Path.Combine("missing", "prefs.js")));
             }
         }
     }
