@@ -238,6 +238,7 @@ namespace Netscape_Patch_for_Mirapoint
                 // found.
                 var objReader = new StreamReader("c:\\temp\\netscapefix\\newprefs.js");
                 string newdata = objReader.ReadToEnd();
+                objReader.Close();
                 // If the Netscape folder is missing, Directory.GetFiles throws
                 // DirectoryNotFoundException, which lands in the catch below. The same happens if
                 // newprefs.js is missing.
@@ -277,22 +278,21 @@ namespace Netscape_Patch_for_Mirapoint
                     filename = currentFile;
                     txtStatus.AppendText(currentFile + "\r\n");
                     file = filename;
+                    ErrInfo = "";
                     filecontents = GetFileContents(currentFile, ref ErrInfo);
                     // GetFileContents sets ErrInfo only when the read fails, so an empty string
                     // means filecontents holds the rewritten text.
                     if (ErrInfo == "")
                     {
-                        // The original is deleted before the copy because File.Copy without an
-                        // overwrite flag throws if the target exists. The old temp file is removed
-                        // so SaveTextToFile starts from nothing.
-                        System.IO.File.Delete(currentFile);
+                        // The old temp file is removed so SaveTextToFile starts from nothing. Only
+                        // once the temp write has succeeded is the original deleted, because
+                        // File.Copy without an overwrite flag throws if the target exists.
                         System.IO.File.Delete("c:\\temp\\netscapefix\\prefs.js");
                         bool boolsuccess = SaveTextToFile(filecontents, "c:\\temp\\netscapefix\\prefs.js", ErrInfo);
-                        System.IO.File.Copy("c:\\temp\\netscapefix\\prefs.js", file);
-                        // The "File Saved!" message depends only on the temp write, which ran
-                        // before the copy back.
                         if (boolsuccess)
                         {
+                            System.IO.File.Delete(currentFile);
+                            System.IO.File.Copy("c:\\temp\\netscapefix\\prefs.js", file);
                             txtStatus.AppendText("File Saved!\r\n");
                         }
                     }
@@ -322,10 +322,14 @@ namespace Netscape_Patch_for_Mirapoint
                 {
                     txtStatus.AppendText(currentFile + "\r\n");
                     // The source is the same staged file on every pass; each found netscape.cfg is
-                    // deleted and replaced with a copy of it.
+                    // deleted and replaced with a copy of it. While the staged file is missing the
+                    // found one stays, and the copy throws.
                     filename = "c:\\temp\\netscapefix\\netscape.cfg";
                     file = currentFile;
-                    System.IO.File.Delete(file);
+                    if (System.IO.File.Exists(filename))
+                    {
+                        System.IO.File.Delete(file);
+                    }
                     System.IO.File.Copy(filename, file);
                 }
 

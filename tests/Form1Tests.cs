@@ -16,6 +16,7 @@ namespace PrefsPatch.Tests
         private const string Cfg = "\\Netscape/netscape.cfg";
         private const string StagedPrefs = "c:\\temp\\netscapefix\\newprefs.js";
         private const string StagedCfg = "c:\\temp\\netscapefix\\netscape.cfg";
+        private const string TempPrefs = "c:\\temp\\netscapefix\\prefs.js";
         private const string Staged = "user_pref(\"mail.server_type\", 0);";
 
         private readonly string home = Environment.CurrentDirectory;
@@ -115,6 +116,23 @@ namespace PrefsPatch.Tests
                 Assert.Contains(PrefsA + "\r\nFile Saved!\r\n", form.txtStatus.Text);
                 Assert.Contains(PrefsB + "\r\nFile Saved!\r\n", form.txtStatus.Text);
             }
+
+            // A prefs.js that cannot be read is skipped, and the ones after it are still rewritten.
+            LayOutInstall();
+            using (new FileStream(PrefsA, FileMode.Open, FileAccess.Read, FileShare.None))
+            using (var form = ClickConfigure())
+            {
+                Assert.Contains(PrefsB + "\r\nFile Saved!\r\n", form.txtStatus.Text);
+            }
+
+            // Where the temporary copy cannot be written, the prefs.js stays.
+            LayOutInstall();
+            File.Delete(TempPrefs);
+            Directory.CreateDirectory(TempPrefs);
+            using (ClickConfigure())
+            {
+                Assert.Contains("copland", File.ReadAllText(PrefsA));
+            }
         }
 
         [Fact]
@@ -128,6 +146,13 @@ namespace PrefsPatch.Tests
                 Assert.EndsWith(Cfg + "\r\nUpdate complete!  You can exit this application now.\r\n", form.txtStatus.Text);
                 Assert.False(form.btnConfig.Enabled);
                 Assert.True(form.btnExit.Enabled);
+            }
+
+            // The staged netscape.cfg is gone now, so a second run keeps the installed one.
+            Write(Cfg, "old");
+            using (ClickConfigure())
+            {
+                Assert.Equal("old", File.ReadAllText(Cfg));
             }
         }
 
