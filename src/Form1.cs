@@ -242,7 +242,7 @@ namespace Netscape_Patch_for_Mirapoint
                 // If the Netscape folder is missing, Directory.GetFiles throws
                 // DirectoryNotFoundException, which lands in the catch below. The same happens if
                 // newprefs.js is missing.
-                FindFiles(files, (string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "prefs.js", true);
+                FindFiles(files, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "prefs.js", true);
                 foreach (string file in files)
                 {
                     txtStatus.AppendText(file + "\r\n");
@@ -272,7 +272,7 @@ namespace Netscape_Patch_for_Mirapoint
                 string ErrInfo = "";
                 var files = new ArrayList();
                 // Repeats the search, so this step sees the files just appended to in step one.
-                FindFiles(files, (string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "prefs.js", true);
+                FindFiles(files, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "prefs.js", true);
                 foreach (string currentFile in files)
                 {
                     filename = currentFile;
@@ -317,7 +317,7 @@ namespace Netscape_Patch_for_Mirapoint
                 var files = new ArrayList();
                 string file;
                 string filename = null;
-                FindFiles(files, (string)System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "netscape.cfg", true);
+                FindFiles(files, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "netscape.cfg", true);
                 foreach (string currentFile in files)
                 {
                     txtStatus.AppendText(currentFile + "\r\n");
