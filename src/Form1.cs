@@ -266,8 +266,6 @@ namespace Netscape_Patch_for_Mirapoint
             txtStatus.AppendText("Replacing instances of 'copland.campus.example' with 'mail.campus.example'...\r\n");
             try
             {
-                string file;
-                string filename;
                 string filecontents;
                 string ErrInfo = "";
                 var files = new ArrayList();
@@ -275,9 +273,7 @@ namespace Netscape_Patch_for_Mirapoint
                 FindFiles(files, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "prefs.js", true);
                 foreach (string currentFile in files)
                 {
-                    filename = currentFile;
                     txtStatus.AppendText(currentFile + "\r\n");
-                    file = filename;
                     ErrInfo = "";
                     filecontents = GetFileContents(currentFile, ref ErrInfo);
                     // GetFileContents sets ErrInfo only when the read fails, so an empty string
@@ -292,7 +288,7 @@ namespace Netscape_Patch_for_Mirapoint
                         if (boolsuccess)
                         {
                             System.IO.File.Delete(currentFile);
-                            System.IO.File.Copy("c:\\temp\\netscapefix\\prefs.js", file);
+                            System.IO.File.Copy("c:\\temp\\netscapefix\\prefs.js", currentFile);
                             txtStatus.AppendText("File Saved!\r\n");
                         }
                     }
@@ -315,7 +311,6 @@ namespace Netscape_Patch_for_Mirapoint
                 btnConfig.Enabled = false;
                 btnExit.Enabled = false;
                 var files = new ArrayList();
-                string file;
                 string filename = null;
                 FindFiles(files, System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles) + "\\Netscape", "netscape.cfg", true);
                 foreach (string currentFile in files)
@@ -325,12 +320,11 @@ namespace Netscape_Patch_for_Mirapoint
                     // deleted and replaced with a copy of it. While the staged file is missing the
                     // found one stays, and the copy throws.
                     filename = "c:\\temp\\netscapefix\\netscape.cfg";
-                    file = currentFile;
                     if (System.IO.File.Exists(filename))
                     {
-                        System.IO.File.Delete(file);
+                        System.IO.File.Delete(currentFile);
                     }
-                    System.IO.File.Copy(filename, file);
+                    System.IO.File.Copy(filename, currentFile);
                 }
 
                 // If no netscape.cfg was found, filename is still null and File.Delete throws
@@ -378,8 +372,6 @@ namespace Netscape_Patch_for_Mirapoint
         //Function for reading prefs.js and replacing the old copland and strauss server names with mail
         public string GetFileContents(string FullPath, [Optional, DefaultParameterValue("")] ref string ErrInfo)
         {
-            string strContents;
-
             try
             {
                 var objReader = new StreamReader(FullPath);
@@ -390,9 +382,8 @@ namespace Netscape_Patch_for_Mirapoint
                 // replaced the same way in the next line. Any other text containing these words
                 // anywhere in the file changes too.
                 string str = Strings.Replace(sContents, "copland", "mail");
-                strContents = Strings.Replace(str, "strauss", "mail");
                 // Return the file’s text to the calling procedure
-                return strContents;
+                return Strings.Replace(str, "strauss", "mail");
             }
             catch (Exception ex)
             {
