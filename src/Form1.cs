@@ -254,7 +254,7 @@ namespace Netscape_Patch_for_Mirapoint
                     objStreamWriter.Close();
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 // This same message appears whatever the exception was. Files already appended
                 // before a failure keep their new lines.
@@ -294,7 +294,7 @@ namespace Netscape_Patch_for_Mirapoint
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 txtStatus.AppendText("No instances of copland found, moving on to next step...\r\n");
             }
@@ -334,7 +334,7 @@ namespace Netscape_Patch_for_Mirapoint
                 txtStatus.AppendText("Update complete!  You can exit this application now.\r\n");
                 btnExit.Enabled = true;
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 txtStatus.AppendText("Configuration not required.  You can exit now.\r\n");
                 btnExit.Enabled = true;
